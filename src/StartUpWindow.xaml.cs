@@ -37,6 +37,11 @@ namespace NkmMovieCreator.View
             int selectedFileCount = this.Model.GetSourceCountFromConfig();
             string FilesCountText = this.Model.GetString("IDS_DIALOG_SELECT_PURPOSE_NUMBERS_OF_FILES");
             this.SelectedFileCountText.Text = String.Format(FilesCountText, selectedFileCount);
+            this.Title = this.Model.GetString("IDS_APPLICATION_NAME");
+            this.MovieTransText.Text = this.Model.GetString("IDS_DIALOG_SELECT_PURPOSE_CONVERT");
+            this.MovieConnectText.Text = this.Model.GetString("IDS_DIALOG_SELECT_PURPOSE_JOINING");
+            this.MovieCreateText.Text = this.Model.GetString("IDS_DIALOG_SELECT_PURPOSE_CREATE_NEWMOVIE");
+            this.CancelButton.Content = this.Model.GetString("IDS_BUTTON_CANCEL");
 
             CNkmMiscUtil.TryToShow32bitWarningDialog(this, false);
         }
