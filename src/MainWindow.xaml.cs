@@ -82,7 +82,7 @@ namespace NkmMovieCreator.View
             if (panel.GetMediaType() == eMediaType.eMediaTypeMovie)
             {
                 this.imagePreview.Source = null;
-                this.mediaPreview.Source = new Uri(panel.GetFilePath());
+                this.mediaPreview.Source = new Uri(Path.GetFullPath(panel.GetFilePath()));
                 this.mediaPreview.Pause();
                 this.mediaPreview.Position = TimeSpan.FromMilliseconds(this.Model.GetClip(panel.GetGuid()).nTrimIn);
             }

@@ -106,10 +106,11 @@ namespace moviecreatormodel.Tests
         }
 
         [Fact]
-        public void ConvertWritesAnH264FilePerMovie()
+        public void ConvertWritesAnH264FilePerUsableMovie()
         {
             string output = Directory.CreateDirectory(Path.Combine(Folder.Dir, "convert")).FullName;
-            CNkmMovieCreatorModel model = Folder.Model(Folder.Movie("src.avi", "640x480", "mpeg4"), Folder.Movie("big.mp4", "640x480"));
+            CNkmMovieCreatorModel model = Folder.Model(Folder.Movie("src.avi", "640x480", "mpeg4"), Folder.Movie("big.mp4", "640x480"),
+                Folder.Movie("small.mp4", "320x240"), Path.Combine(Folder.Dir, "missing.mp4"));
 
             var files = model.Export(eExportType.eExportConvert, output);
             Assert.Equal(2, files.Count);
