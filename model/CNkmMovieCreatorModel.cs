@@ -131,16 +131,18 @@ namespace moviecreatormodel
             {
                 throw new DirectoryNotFoundException(GetString("IDS_ERROR_MESSAGE_OUTPUT_FOLDER_NOT_FOUND") + strOutputFolder);
             }
+            bool bConvert = exportType == eExportType.eExportConvert;
             List<string> movies = GetUsableMoviePaths();
-            List<string> outputs = (exportType == eExportType.eExportConvert ? movies : movies.Take(1))
+            // Convert writes one file per movie; connect one, named after the first movie.
+            List<string> outputs = (bConvert ? movies : movies.Take(1))
                 .Select(m => Path.Combine(Path.GetFullPath(strOutputFolder), Path.GetFileNameWithoutExtension(m)
-                    + (exportType == eExportType.eExportConvert ? "_convert.mp4" : "_join" + Path.GetExtension(m)))).ToList();
+                    + (bConvert ? "_convert.mp4" : "_join" + Path.GetExtension(m)))).ToList();
             if (outputs.Intersect(movies.Select(Path.GetFullPath), StringComparer.OrdinalIgnoreCase).Any())
             {
                 throw new IOException(GetString("IDS_ERROR_MESSAGE_OUTPUT_IS_SOURCE"));
             }
 
-            if (exportType == eExportType.eExportConvert)
+            if (bConvert)
             {
                 for (int i = 0; i < movies.Count; i++)
                 {
