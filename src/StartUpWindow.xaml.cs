@@ -67,10 +67,10 @@ namespace NkmMovieCreator.View
 
             // This count shows an error box for each existing file that is too small or has a
             // too-long path. Those boxes appear before any count error below.
-            int nCannotConvertPanelCount = this.GetAvailableMovieCountFromConfig();
+            int nAvailableMovieCount = this.GetAvailableMovieCountFromConfig();
             // Conversion accepts 1 to 20 usable files. With 0 or more than 20, this dialog only
             // shows an error and then closes.
-            if (nCannotConvertPanelCount == 0)
+            if (nAvailableMovieCount == 0)
             {
                 CNkmMiscUtil.ShowMsgBox(
                     "IDS_ERROR_MESSAGE_SELECT_PURPOSE_DIALOG_CONVERT_1",
@@ -79,7 +79,7 @@ namespace NkmMovieCreator.View
                     MessageBoxImage.Error
                 );
             }
-            else if (nCannotConvertPanelCount > 20)
+            else if (nAvailableMovieCount > 20)
             {
                 CNkmMiscUtil.ShowMsgBox(
                     "IDS_ERROR_MESSAGE_SELECT_PURPOSE_DIALOG_CONVERT_2",
@@ -106,9 +106,9 @@ namespace NkmMovieCreator.View
             //この後の処理次第でここじゃダメかもしれない
             App.IfasNMEALogWrapper.GLogCountUp(GLogKey.LOG_KEY_BUTTON_PUSHED_JOINING, "", 1);
 
-            int nCannotConvertPanelCount = this.GetAvailableMovieCountFromConfig();
+            int nAvailableMovieCount = this.GetAvailableMovieCountFromConfig();
             // Joining needs 2 to 20 usable files, and the model's CanGOPConnect must also pass.
-            if (nCannotConvertPanelCount < 2)
+            if (nAvailableMovieCount < 2)
             {
                 CNkmMiscUtil.ShowMsgBox(
                     "IDS_ERROR_MESSAGE_SELECT_PURPOSE_DIALOG_JOINING_1",
@@ -117,7 +117,7 @@ namespace NkmMovieCreator.View
                     MessageBoxImage.Error
                 );
             }
-            else if (nCannotConvertPanelCount > 20)
+            else if (nAvailableMovieCount > 20)
             {
                 CNkmMiscUtil.ShowMsgBox(
                     "IDS_ERROR_MESSAGE_SELECT_PURPOSE_DIALOG_JOINING_3",
@@ -162,12 +162,12 @@ namespace NkmMovieCreator.View
         {
             App.IfasNMEALogWrapper.GLogCountUp(GLogKey.LOG_KEY_BUTTON_PUSHED_NEWMOVIE, "", 1);
 
-            int cannotConvertPanelCount = GetAvailableMovieCountFromConfig();
+            int nAvailableMovieCount = GetAvailableMovieCountFromConfig();
             //ユーザーの指示によるチェック
             int imageCount = this.Model.GetImageCountFromConfig();
             // There is no lower bound, so a new movie may start with zero files. It is refused
             // when there are more than 20 usable movies or more than 200 images.
-            if (cannotConvertPanelCount > 20
+            if (nAvailableMovieCount > 20
                 || imageCount > 200)
             {
                 //movie数が20を超えるか、動画以外が200を超える場合
