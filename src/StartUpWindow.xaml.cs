@@ -19,12 +19,12 @@ namespace NkmMovieCreator.View
 {
     public partial class StartUpWindow : Window
     {
+        private CNkmMovieCreatorModel Model;
         /// <summary>
         /// Set only by the Cancel button, which also answers Esc because it is the cancel button.
         /// Closing through a task button or the title bar leaves this false, so the window position
         /// is still saved.
         /// </summary>
-        private CNkmMovieCreatorModel Model;
         private bool IsCanceled = false;
 
         public StartUpWindow()
@@ -34,9 +34,8 @@ namespace NkmMovieCreator.View
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            int selectedFileCount = this.Model.GetSourceCountFromConfig();
-            string FilesCountText = this.Model.GetString("IDS_DIALOG_SELECT_PURPOSE_NUMBERS_OF_FILES");
-            this.SelectedFileCountText.Text = String.Format(FilesCountText, selectedFileCount);
+            this.SelectedFileCountText.Text = String.Format(
+                this.Model.GetString("IDS_DIALOG_SELECT_PURPOSE_NUMBERS_OF_FILES"), this.Model.GetSourceCountFromConfig());
             this.Title = this.Model.GetString("IDS_APPLICATION_NAME");
             this.MovieTransText.Text = this.Model.GetString("IDS_DIALOG_SELECT_PURPOSE_CONVERT");
             this.MovieConnectText.Text = this.Model.GetString("IDS_DIALOG_SELECT_PURPOSE_JOINING");
@@ -216,10 +215,10 @@ namespace NkmMovieCreator.View
                 //set full-screen
                 App.AppMainWindow.WindowStartupLocation = WindowStartupLocation.Manual;
 
-                App.AppMainWindow.Left = (double)workingRect.Left;
-                App.AppMainWindow.Top = (double)workingRect.Top;
-                App.AppMainWindow.Width = (double)workingRect.Width;
-                App.AppMainWindow.Height = (double)workingRect.Height;
+                App.AppMainWindow.Left = workingRect.Left;
+                App.AppMainWindow.Top = workingRect.Top;
+                App.AppMainWindow.Width = workingRect.Width;
+                App.AppMainWindow.Height = workingRect.Height;
             }
             else
             {
