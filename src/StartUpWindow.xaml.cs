@@ -197,10 +197,10 @@ namespace NkmMovieCreator.View
             bool bMaximized = false;
             bool bGotFromRegistry
                 = App.RegistryHandler.GetMainWindowSize(&width, &height, &bMaximized);
-            int castWidth
+            int windowWidth
                 = bGotFromRegistry ?
                 width : (int)(App.AppMainWindow.Width);
-            int castHeight
+            int windowHeight
                 = bGotFromRegistry ?
                 height : (int)(App.AppMainWindow.Height);
 
@@ -209,8 +209,8 @@ namespace NkmMovieCreator.View
             // window is placed to fill the work area exactly. The saved maximized flag is then
             // ignored. For example, a saved 1600x900 on a 1366x728 work area opens at the work
             // area's origin as 1366x728.
-            if (workingRect.Width < castWidth
-                || workingRect.Height < castHeight)
+            if (workingRect.Width < windowWidth
+                || workingRect.Height < windowHeight)
             {
                 //set full-screen
                 App.AppMainWindow.WindowStartupLocation = WindowStartupLocation.Manual;
@@ -224,8 +224,8 @@ namespace NkmMovieCreator.View
             {
                 // The size fits here, so the startup location stays as MainWindow sets it, and the
                 // saved maximized state is restored.
-                App.AppMainWindow.Width = castWidth;
-                App.AppMainWindow.Height = castHeight;
+                App.AppMainWindow.Width = windowWidth;
+                App.AppMainWindow.Height = windowHeight;
 
                 App.AppMainWindow.WindowState = bMaximized ?
                     System.Windows.WindowState.Maximized :

@@ -204,9 +204,9 @@ namespace NkmMovieCreator.View
         private void SetThumbnailImage()
         {
             //パネル作成時点で再生画像を入れる
-            ImageSource gui_orgImageSource = this.ViewModel.GetThumbnails()[0];
+            ImageSource headImageSource = this.ViewModel.GetThumbnails()[0];
 
-            ImageBrush imageBrush = new ImageBrush(gui_orgImageSource);
+            ImageBrush imageBrush = new ImageBrush(headImageSource);
 
             this.cvsThumb.Background = imageBrush;
 
@@ -215,7 +215,7 @@ namespace NkmMovieCreator.View
                 double dWidth = 0;
                 double dHeight = 0;
                 CNkmMiscUtil.CalcKeepAspectShrinkedImageSize(this.cvsThumb.Width, this.cvsThumb.Height,
-                    gui_orgImageSource.Width, gui_orgImageSource.Height, ref dWidth, ref dHeight);
+                    headImageSource.Width, headImageSource.Height, ref dWidth, ref dHeight);
 
                 this.cvsThumb.Width = dWidth;
                 this.cvsThumb.Height = dHeight;
