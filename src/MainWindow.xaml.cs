@@ -58,7 +58,7 @@ namespace NkmMovieCreator.View
             }
             else
             {
-                thumbnails.Add(CNkmMiscUtil.MakeSolidColorBitmap(System.Drawing.Color.Black, 90, 51));
+                thumbnails.Add(CNkmMiscUtil.MakeSolidColorBitmap(System.Drawing.Color.FromArgb(this.Model.GetClip(panelGuid).nBgColorArgb), 90, 51));
             }
 
             StoryboardPanel panel = new StoryboardPanel(panelGuid, mediaType, thumbnails, filePath, kind, "", false);
